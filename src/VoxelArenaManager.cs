@@ -58,6 +58,18 @@ public class VoxelArenaManager : MonoBehaviour {
 				
 		// Get player values
 		StartCoroutine(PreparePlayerValues());
+
+		// Saved values override the inspector defaults only when they are greater than zero. A
+		// missing key reads as 0 and keeps the default.
+		int i2 = PlayerPrefs.GetInt(VehicleList.Instance.getPrefsPrefix() + "_maxOpponentsCar");
+		if(i2 > 0){
+			maxOpponents = i2;
+		}
+
+		int i3 = PlayerPrefs.GetInt(VehicleList.Instance.getPrefsPrefix() + "_spawnDelayCar");
+		if(i3 > 0){
+			spawnDelay = i3;
+		}
 						
 		// Build object pools for performance
 		PoolAllCars();
@@ -74,18 +86,6 @@ public class VoxelArenaManager : MonoBehaviour {
 		
 		redText = redTextLabel.GetComponentInChildren<Text>();
 		greenText = greenTextLabel.GetComponentInChildren<Text>();
-
-		// Saved values override the inspector defaults only when they are greater than zero. A
-		// missing key reads as 0 and keeps the default.
-		int i2 = PlayerPrefs.GetInt(VehicleList.Instance.getPrefsPrefix() + "_maxOpponentsCar");
-		if(i2 > 0){
-			maxOpponents = i2;
-		}
-
-		int i3 = PlayerPrefs.GetInt(VehicleList.Instance.getPrefsPrefix() + "_spawnDelayCar");
-		if(i3 > 0){
-			spawnDelay = i3;
-		}
 	}
 
 	/// <summary>
@@ -121,8 +121,7 @@ public class VoxelArenaManager : MonoBehaviour {
 			inactiveAiTransforms[i] = p.transform;
 		}
 		
-		// The repeat rate is read here, so spawnDelay must be set before PoolAllCars runs. Start
-		// applies the saved delay afterwards, so the saved value does not change this rate.
+		// The repeat rate is read here, so spawnDelay must be set before PoolAllCars runs.
 		InvokeRepeating("ActivateOpponents",5.0f,spawnDelay);
 	}
 	
@@ -181,9 +180,7 @@ public class VoxelArenaManager : MonoBehaviour {
 	
 	void ActivateNewOpponent(GameObject g){
 		
-		// The upper bound of Random.Range for ints is exclusive, so the last spawn child is never
-		// chosen.
-		int random = Random.Range(0, spawnPositionsParent.childCount-1);
+		int random = Random.Range(0, spawnPositionsParent.childCount);
 		
 		g.transform.position = spawnPositions[random].position;
 		g.transform.rotation = spawnPositions[random].rotation;
@@ -291,9 +288,8 @@ public class VoxelArenaManager : MonoBehaviour {
 	}
 	
 	public void UpdateScore(int amount){
-		// The division is integer division before the ceiling, so odd amounts round down. For
-		// example, 7 adds 3.
-		totalDamage += Mathf.CeilToInt(amount / 2);
+		// Half the damage, rounded up. For example, 7 adds 4.
+		totalDamage += Mathf.CeilToInt(amount / 2f);
 		scoreLabel.text = "Total Damage: $" + totalDamage;
 	}
 

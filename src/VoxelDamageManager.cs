@@ -204,8 +204,9 @@ public class VoxelDamageManager : MonoBehaviour {
 			ALRORIOSingleton<SimulatorManager>.I.GetComponent<VoxelArenaManager>().UpdateScore(amount);
 		}
 		
-		// This can start again on every later hit, which queues another game-over coroutine.
-		if(destroyedChunks > activeChunks && isPlayer){
+		// isDead marks that the game over has started, so later hits don't start it again.
+		if(destroyedChunks > activeChunks && isPlayer && !isDead){
+			isDead = true;
 			StartCoroutine(GameOverByPlayerDeath());
 		}
 
