@@ -50,7 +50,7 @@ public class ArenaTests {
 		Engine.Run(0.3f);
 		Assert.True(ui.bgImg.activeSelf && ui.textLabel.activeSelf);
 		ui.enabled = false;
-		Engine.Run(1);
+		Engine.Run(0.6f);
 		Assert.False(ui.bgImg.activeSelf || ui.textLabel.activeSelf);
 	}
 

@@ -19,8 +19,9 @@ public class TrafficTests {
 	public void CarBehindStopsAndFiveSecondsLaterFollowsAtTheSpeedLimitOfTheCarAhead(){
 		Engine.Step();
 		Touch(cars[1], "OnTriggerStay", cars[0].GetComponent<Collider>());
+		float z = cars[1].transform.position.z;
 		Assert.True(Moves(cars[0], 4.9f));
-		Assert.False(Moves(cars[1], 0));
+		Assert.Equal(z, cars[1].transform.position.z);
 		Assert.True(Moves(cars[1], 0.2f));
 		Assert.Equal(8, cars[1].speedLimit);
 	}
