@@ -127,7 +127,7 @@ public class VoxelArenaManager : MonoBehaviour {
 	
 	/// <summary>
 	/// The active and inactive arrays are rebuilt from isActive flags after each activation. This
-	/// keeps the next random pick among cars not yet active.
+	/// keeps the next random pick among parked cars: a dead car waits for its recycle.
 	/// </summary>
 	void ActivateOpponents(){
 		
@@ -151,7 +151,7 @@ public class VoxelArenaManager : MonoBehaviour {
 			if(v.gameObject.GetComponent<VoxelDamageManager>().isActive){
 				activeCount++;
 			}
-			if(!v.gameObject.GetComponent<VoxelDamageManager>().isActive){
+			if(!v.gameObject.GetComponent<VoxelDamageManager>().isActive && !v.gameObject.GetComponent<VoxelDamageManager>().isDead){
 				deactiveCount++;
 			}
 		}
@@ -168,7 +168,7 @@ public class VoxelArenaManager : MonoBehaviour {
 				activeAiTransforms[counter2] = tr;
 				counter2++;
 			}			
-			if(!tr.GetComponent<VoxelDamageManager>().isActive){
+			if(!tr.GetComponent<VoxelDamageManager>().isActive && !tr.GetComponent<VoxelDamageManager>().isDead){
 				inactiveAiTransforms[counter3] = tr;
 				counter3++;			
 			}

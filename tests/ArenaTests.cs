@@ -262,6 +262,8 @@ public class ArenaTests {
 
 	[Fact]
 	public void DeadOpponentBlowsUpIsCountedAndIsRecycledAfterSixteenAndAHalfSeconds(){
+		PlayerPrefs.SetInt(Scenes.prefix + "_maxOpponentsCar", 15);
+		PlayerPrefs.SetInt(Scenes.prefix + "_spawnDelayCar", 1);
 		Play(5.1f);
 		VoxelDamageManager ai = arena.activeAiTransforms[0].GetComponent<VoxelDamageManager>();
 		Assert.Contains("[sound] blast", Log(ai.AIisDead));
@@ -271,7 +273,7 @@ public class ArenaTests {
 		Assert.Equal("Opponents crushed: 1", arena.oppCounterLabel.text);
 		Assert.True(ai.GetComponent<SAICSmartAICar>().navigator.isStopped);
 		Engine.Run(16.4f);
-		Assert.True(ai.isDead);
+		Assert.True(ai.isDead && !ai.isActive);
 		Engine.Run(0.2f);
 		Assert.False(ai.isDead || ai.smokeParticle.activeSelf);
 		Assert.Equal(-100, ai.transform.position.y);
