@@ -61,14 +61,14 @@ public class VoxelArenaManager : MonoBehaviour {
 
 		// Saved values override the inspector defaults only when they are greater than zero. A
 		// missing key reads as 0 and keeps the default.
-		int i2 = PlayerPrefs.GetInt(VehicleList.Instance.getPrefsPrefix() + "_maxOpponentsCar");
-		if(i2 > 0){
-			maxOpponents = i2;
+		int savedMaxOpponents = PlayerPrefs.GetInt(VehicleList.Instance.getPrefsPrefix() + "_maxOpponentsCar");
+		if(savedMaxOpponents > 0){
+			maxOpponents = savedMaxOpponents;
 		}
 
-		int i3 = PlayerPrefs.GetInt(VehicleList.Instance.getPrefsPrefix() + "_spawnDelayCar");
-		if(i3 > 0){
-			spawnDelay = i3;
+		int savedSpawnDelay = PlayerPrefs.GetInt(VehicleList.Instance.getPrefsPrefix() + "_spawnDelayCar");
+		if(savedSpawnDelay > 0){
+			spawnDelay = savedSpawnDelay;
 		}
 						
 		// Build object pools for performance
@@ -98,10 +98,10 @@ public class VoxelArenaManager : MonoBehaviour {
 		inactiveAiTransforms = new Transform[maxPoolSize];
 		
 		// Cars already unlocked
-		int isUnlocked = PlayerPrefs.GetInt(VehicleList.Instance.getPrefsPrefix() + "CarIndex");
+		int carIndex = PlayerPrefs.GetInt(VehicleList.Instance.getPrefsPrefix() + "CarIndex");
 		// Opponent prefabs are chosen among the first CarIndex + 4. For example, CarIndex 2 allows
 		// indices 0 to 5, and near the end of the list the whole list is allowed.
-		int unlockDif = isUnlocked + 4;
+		int unlockDif = carIndex + 4;
 		
 		if(unlockDif >= VehicleList.Instance.opponentCars.Length-1){
 			unlockDif = VehicleList.Instance.opponentCars.Length;
@@ -145,32 +145,32 @@ public class VoxelArenaManager : MonoBehaviour {
 		currentOpponentCount++;
 
 		int activeCount = 0;
-		int deactiveCount = 0;
+		int inactiveCount = 0;
 		
 		foreach(Transform v in allAiTransforms){
 			if(v.gameObject.GetComponent<VoxelDamageManager>().isActive){
 				activeCount++;
 			}
 			if(!v.gameObject.GetComponent<VoxelDamageManager>().isActive && !v.gameObject.GetComponent<VoxelDamageManager>().isDead){
-				deactiveCount++;
+				inactiveCount++;
 			}
 		}
 		
 		activeAiTransforms = new Transform[activeCount];
-		inactiveAiTransforms = new Transform[deactiveCount];
+		inactiveAiTransforms = new Transform[inactiveCount];
 		
-		int counter2 = 0;
-		int counter3 = 0;
+		int activeIndex = 0;
+		int inactiveIndex = 0;
 		
 		foreach(Transform tr in allAiTransforms){
 			
 			if(tr.GetComponent<VoxelDamageManager>().isActive){
-				activeAiTransforms[counter2] = tr;
-				counter2++;
+				activeAiTransforms[activeIndex] = tr;
+				activeIndex++;
 			}			
 			if(!tr.GetComponent<VoxelDamageManager>().isActive && !tr.GetComponent<VoxelDamageManager>().isDead){
-				inactiveAiTransforms[counter3] = tr;
-				counter3++;			
+				inactiveAiTransforms[inactiveIndex] = tr;
+				inactiveIndex++;			
 			}
 			
 		}
@@ -222,35 +222,35 @@ public class VoxelArenaManager : MonoBehaviour {
 	/// </summary>
 	public void RecycleOpponent(int opponentIndex){
 		
-		GameObject loserTransform = null;
+		GameObject loserObject = null;
 		
 		// Find proper pool item
 		foreach(Transform t in allAiTransforms){
 			if(t.gameObject.GetComponent<VoxelDamageManager>().poolCarIndex == opponentIndex && !t.gameObject.GetComponent<VoxelDamageManager>().isPlayer){
-				loserTransform = t.gameObject;
+				loserObject = t.gameObject;
 			}
 		}
 		
 		// No matching pool item
-		if(loserTransform == null){
+		if(loserObject == null){
 			return;
 		}
 		
 		// Disable vehicle
-		loserTransform.GetComponent<VoxelDamageManager>().voxelVolume.Rebuild();
-		loserTransform.GetComponent<VoxelDamageManager>().destroyedChunks = 0;		
-		loserTransform.GetComponent<VoxelDamageManager>().explosionParticle.SetActive(false);
-		loserTransform.GetComponent<VoxelDamageManager>().fireParticle.SetActive(false);
-		loserTransform.GetComponent<VoxelDamageManager>().smokeParticle.SetActive(false);
-		loserTransform.GetComponent<VoxelDamageManager>().hpCanvas.SetActive(true);
-		loserTransform.transform.position = inactivePosition.position;
-		loserTransform.transform.rotation = inactivePosition.rotation;
-		loserTransform.GetComponent<VoxelDamageManager>().isDead = false;
-		loserTransform.GetComponent<VoxelDamageManager>().isActive = false;
+		loserObject.GetComponent<VoxelDamageManager>().voxelVolume.Rebuild();
+		loserObject.GetComponent<VoxelDamageManager>().destroyedChunks = 0;		
+		loserObject.GetComponent<VoxelDamageManager>().explosionParticle.SetActive(false);
+		loserObject.GetComponent<VoxelDamageManager>().fireParticle.SetActive(false);
+		loserObject.GetComponent<VoxelDamageManager>().smokeParticle.SetActive(false);
+		loserObject.GetComponent<VoxelDamageManager>().hpCanvas.SetActive(true);
+		loserObject.transform.position = inactivePosition.position;
+		loserObject.transform.rotation = inactivePosition.rotation;
+		loserObject.GetComponent<VoxelDamageManager>().isDead = false;
+		loserObject.GetComponent<VoxelDamageManager>().isActive = false;
 		
 		// Reset Navigator and enable it for the next spawn
-		loserTransform.GetComponent<SAICSmartAICar>().navigator.Resume();
-		loserTransform.GetComponent<SAICSmartAICar>().enabled = true;
+		loserObject.GetComponent<SAICSmartAICar>().navigator.Resume();
+		loserObject.GetComponent<SAICSmartAICar>().enabled = true;
 		
 		// This decrement lets ActivateOpponents spawn again once the count is below maxOpponents.
 		currentOpponentCount--;
