@@ -60,16 +60,15 @@ public class RewardedVideoHandler : MonoBehaviour {
 	/// </summary>
 	public string SetPrefString(System.DateTime t){
 
-		int currentDay = t.Year;
+		int currentYear = t.Year;
 		int currentMonth = t.Month;
-		int currentYear = t.Day;
+		int currentDay = t.Day;
 
 		int currentHour = t.Hour;
 		int currentMinute = t.Minute;
 		int currentSecond = t.Second;
 
-		string currentTimeString = currentYear + "." + currentMonth + "." + currentDay + "." + currentHour + "." + currentMinute + "." + currentSecond;
-		return currentTimeString;
+		return currentDay + "." + currentMonth + "." + currentYear + "." + currentHour + "." + currentMinute + "." + currentSecond;
 	}
 
 	public void writePrefString(string s){
@@ -87,20 +86,18 @@ public class RewardedVideoHandler : MonoBehaviour {
 			string s = PlayerPrefs.GetString(VehicleList.Instance.getPrefsPrefix() + "RewardVideoTime");
 			string[] components = s.Split(new char[] { '.' });
 
-			int currentDay = int.Parse(components[2]);
+			int currentYear = int.Parse(components[2]);
 			int currentMonth = int.Parse(components[1]);
-			int currentYear = int.Parse(components[0]);
+			int currentDay = int.Parse(components[0]);
 
 			int currentHour = int.Parse(components[3]);
 			int currentMinute = int.Parse(components[4]);
 			int currentSecond = int.Parse(components[5]);
 
-			System.DateTime r = new System.DateTime(currentDay,currentMonth,currentYear,currentHour,currentMinute,currentSecond);
-			return r;
+			return new System.DateTime(currentYear,currentMonth,currentDay,currentHour,currentMinute,currentSecond);
 
 		} else {
-			System.DateTime r = new System.DateTime(2016,1,1,0,0,0);
-			return r;
+			return new System.DateTime(2016,1,1,0,0,0);
 		}
 	}
 
@@ -119,9 +116,7 @@ public class RewardedVideoHandler : MonoBehaviour {
 		int minToSecond = ((now.Minute - before.Minute)*60);
 		int secs = now.Second - before.Second;
 
-		int totalInSeconds = yearsToSecond + monthsToSecond + daysToSecond + hourToSecond + minToSecond + secs;
-
-		return totalInSeconds;
+		return yearsToSecond + monthsToSecond + daysToSecond + hourToSecond + minToSecond + secs;
 	}
 
 	/// <summary>
