@@ -118,7 +118,7 @@ public class VoxelDamageManager : MonoBehaviour {
 		} else {
 			yield return new WaitForSeconds(0.5f);
 		}
-		exploder.Explode(new Vector3(0,0,0));
+		exploder.Explode(Vector3.zero);
 		yield return new WaitForSeconds(0.5f);
 		voxelVolume.Rebuild();
 	}
