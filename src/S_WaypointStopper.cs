@@ -89,7 +89,7 @@ public class S_WaypointStopper : MonoBehaviour
 		yield return new WaitForSeconds(5f);
 		// Unity's overloaded null check is true for destroyed objects, so the speed is copied only
 		// if the other car still exists.
-		if(other.gameObject != null)
+		if(other != null)
 		{
 			// Takes the car ahead's speed limit to avoid closing in again.
 			wp.speedLimit = other.GetComponent<s_Waypoints>().speedLimit;
